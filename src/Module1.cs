@@ -203,7 +203,9 @@ namespace InstallFont
         /// <param name="msg">文字列</param>
         private static void WriteFile(string msg)
         {
-            return;
+            string dir = IOPath.Combine(AppDomain.CurrentDomain.BaseDirectory, "log");
+            IODirectory.CreateDirectory(dir);
+            IOFile.AppendAllText(IOPath.Combine(dir, "InstallFont.log"), msg + Environment.NewLine);
         }
     }
 }

@@ -73,5 +73,14 @@ namespace InstallFont.Tests
 
             Assert.Equal(255, Run(NewWindir()));
         }
+
+        [Fact]
+        public void LogsEachStatusAndTheExitCode()
+        {
+            Assert.Equal(12, Run(NewWindir(), Sans, Path.Combine(_root, "missing.ttf")));
+
+            string[] log = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "log", "InstallFont.log"));
+            Assert.Equal(new[] { "1", "12", "12", "12" }, log[^4..]);
+        }
     }
 }
