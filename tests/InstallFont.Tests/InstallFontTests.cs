@@ -61,7 +61,7 @@ namespace InstallFont.Tests
 
             Assert.Equal(3, Run(NewWindir(withFonts: false), Sans));
 
-            string text = Path.Combine(NewWindir(), "x.ttf");
+            string text = Path.Combine(_root, "x.ttf");
             File.WriteAllText(text, "not a font");
             Assert.Equal(4, Run(NewWindir(), text));
 
