@@ -96,7 +96,7 @@ namespace InstallFont
                 }
 
             }
-            catch (Exception ex1)
+            catch (Exception)
             {
                 // Appends 8 after any digits already written, so the failing file's position stays
                 // visible in the code.
@@ -146,7 +146,7 @@ namespace InstallFont
                 {
                     IOFile.Copy(filePath, dest, true);
                 }
-                catch (Exception ex1)
+                catch (Exception)
                 {
                     _ExitCode += C_FILE_COPYERR;
                     return false;
@@ -171,7 +171,7 @@ namespace InstallFont
                     // failed notification does not fail the install.
                     SendMessage(0xffff, 0x001d, 0, 0);
                 }
-                catch (Exception ex2)
+                catch (Exception)
                 {
                 }
 
@@ -188,7 +188,7 @@ namespace InstallFont
 
                 #endregion                
             }
-            catch (System.Exception ex)
+            catch (Exception)
             {
                 _ExitCode += C_INS_EXCE;
                 return false;
