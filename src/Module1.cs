@@ -75,8 +75,6 @@ namespace InstallFont
         [STAThread]
         public static void Main(string[] args)
         {
-            int ex;
-
             _ExitCode = "";
 
             try
@@ -109,13 +107,13 @@ namespace InstallFont
             // exit code 11, and a missing file followed by a success gives "21". With no arguments
             // the string is empty, TryParse fails and the exit code is -1; about ten or more
             // digits overflow int and also give -1.
-            if (int.TryParse(_ExitCode, out ex))
+            if (int.TryParse(_ExitCode, out int code))
             {
-                System.Environment.ExitCode = ex;
+                Environment.ExitCode = code;
             }
             else
             {
-                System.Environment.ExitCode = -1;
+                Environment.ExitCode = -1;
             }
             WriteFile(_ExitCode);
             WriteFile(Environment.ExitCode.ToString());
